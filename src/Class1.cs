@@ -61,14 +61,10 @@ namespace KGnUTLAPBD
                 else
                     return lObjResultado;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 InicializaServer();
-                object lObjResultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (lObjResultado == null)
-                    return DBNull.Value;
-                else
-                    return lObjResultado;
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -277,13 +273,13 @@ namespace KGnUTLAPBD
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {
@@ -483,17 +479,11 @@ namespace KGnUTLAPBD
                 return lIntResultado;
 
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
 
                 InicializaServer();
-
-                object[] arrData = (object[])pDataIN;
-                object[] arrDataOut;
-
-                int lIntResultado = com.EjecutarSQL(arrData, out arrDataOut, out pStError);
-                pDataOUT = arrDataOut;
-                return lIntResultado;
+                throw new COMException(e.GetType().FullName + "  " + Message);
 
             }
             catch (Exception e)
@@ -508,6 +498,8 @@ namespace KGnUTLAPBD
             g_valueA = valueA;
             g_valueB = valueB;
 
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IKGnUTLAPWCF>(valueA, valueB).Channel;
         }
 

@@ -14,6 +14,9 @@ namespace AppServer
     {
         static readonly Dictionary<string, List<object>> g_Registros = new Dictionary<string, List<object>>();
 
+        // Tests set it so that AS_ApplyUpdates and EjecutarSQL answer this late, after their work is done.
+        public static TimeSpan Demora;
+
         private string g_StUsuario;
 
         private void Validar()
@@ -35,6 +38,7 @@ namespace AppServer
         {
             lock (g_Registros)
                 Registros(ProviderName).Add(Delta);
+            System.Threading.Thread.Sleep(Demora);
             ErrorCount = 0;
             return null;
         }
@@ -150,6 +154,7 @@ namespace AppServer
                 return 1;
             }
             pDataOUT = pDataIN;
+            System.Threading.Thread.Sleep(Demora);
             return 0;
         }
     }

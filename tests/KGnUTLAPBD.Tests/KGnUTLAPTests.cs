@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using Xunit;
@@ -28,6 +29,7 @@ namespace KGnUTLAPBD.Tests
         public void Dispose()
         {
             g_ObjHost.Abort();
+            AppServer.KGnUTLAPWCF.Demora = TimeSpan.Zero;
         }
 
         private KGnUTLAP Crear()
@@ -50,6 +52,14 @@ namespace KGnUTLAPBD.Tests
         {
             g_ObjHost.Close();
             g_ObjHost = AppServer.Program.Abrir(g_IntPuerto);
+        }
+
+        // The server answers after the channel's timeout, with the call's work already done.
+        private static void Demorar(KGnUTLAP pObjCom)
+        {
+            AppServer.KGnUTLAPWCF.Demora = TimeSpan.FromSeconds(2);
+            var lObjCanal = (IContextChannel)typeof(KGnUTLAP).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pObjCom);
+            lObjCanal.OperationTimeout = TimeSpan.FromSeconds(1);
         }
 
         [Fact]
@@ -81,6 +91,10 @@ namespace KGnUTLAPBD.Tests
             Assert.Equal("1;Gerente\n2;Analista", lObjCom.AS_GetRecords("Cargos", -1, out lIntRegistros, 0, null, ref lObjParams, ref lObjOwner));
             Assert.Equal(2, lIntRegistros);
             Assert.Equal("", lObjParams);
+
+            Demorar(lObjCom);
+            Assert.Throws<COMException>(() => lObjCom.AS_ApplyUpdates("Turnos", "Noche", -1, out lIntErrores, ref lObjOwner));
+            Assert.Equal("Noche", lObjCom.AS_GetRecords("Turnos", -1, out lIntRegistros, 0, null, ref lObjParams, ref lObjOwner));
         }
 
         [Fact]
@@ -161,10 +175,16 @@ namespace KGnUTLAPBD.Tests
             object lObjSalida;
             string lStError;
 
+            int lIntRegistros;
+            object lObjParams = null;
+            object lObjOwner = null;
+
             var lObjCom = Conectar("ana");
             ReiniciarServidor();
-            Assert.Equal(0, lObjCom.EjecutarSQL(new object[] { "SELECT 1" }, out lObjSalida, out lStError));
-            Assert.Equal(new object[] { "SELECT 1" }, (object[])lObjSalida);
+            Assert.Equal("", lObjCom.AS_GetRecords("Feriados", -1, out lIntRegistros, 0, null, ref lObjParams, ref lObjOwner));
+
+            Demorar(lObjCom);
+            Assert.Throws<COMException>(() => lObjCom.EjecutarSQL(new object[] { "INSERT 1" }, out lObjSalida, out lStError));
 
             var lObjSinUsuario = Conectar("");
             ReiniciarServidor();
