@@ -11,7 +11,7 @@ namespace KGnUTLAPBD
         /// Must be called first, because it creates the channel; its two values are kept so a
         /// reconnect can rebuild the channel.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStHost, string pStPuerto);
         /// <summary>
         /// The input is kept and replayed on reconnect, where a result of 1 throws.
         /// </summary>

@@ -21,8 +21,8 @@ namespace KGnUTLAPBD
         private object g_data_out;
         private string g_Txterror;
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_StHost;
+        private string g_StPuerto;
 
         public KGnUTLAP()
         {
@@ -30,7 +30,7 @@ namespace KGnUTLAPBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_StHost, g_StPuerto);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -492,15 +492,15 @@ namespace KGnUTLAPBD
             }
         }
 
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String pStHost, String pStPuerto)
         {
 
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_StHost = pStHost;
+            g_StPuerto = pStPuerto;
 
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<IKGnUTLAPWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKGnUTLAPWCF>(pStHost, pStPuerto).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
