@@ -258,11 +258,11 @@ namespace KGnUTLAPBD
             try
             {
                 g_data_in = p_data_in;
-                object[] p_data_inA = (object[])p_data_in;
-                object[] pDataOUT;
+                object[] arrData = (object[])p_data_in;
+                object[] arrDataOut;
 
-                int lIntResultado = com.ProgramLogin(p_data_inA, out pDataOUT, out p_txtError);
-                p_data_out = pDataOUT;
+                int lIntResultado = com.ProgramLogin(arrData, out arrDataOut, out p_txtError);
+                p_data_out = arrDataOut;
                 return lIntResultado;
             }
             catch (FaultException e)
