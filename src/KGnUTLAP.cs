@@ -325,8 +325,7 @@ namespace KGnUTLAPBD
         {
             try
             {
-                DateTime ldaFecha = com.BuscarFechaServidor();
-                return ldaFecha;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException e)
             {
@@ -404,8 +403,7 @@ namespace KGnUTLAPBD
             {
                 object[] arrData = (object[])pDataIN;
 
-                int lIntResultado = com.GenerarRMT(arrData);
-                return lIntResultado;
+                return com.GenerarRMT(arrData);
             }
             catch (FaultException e)
             {
